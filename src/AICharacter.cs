@@ -95,9 +95,8 @@ public class AICharacter : MonoBehaviour {
 					DetectionMechanism();
 				}
 			}
-		}else{
-			SmoothMovement();
 		}
+		SmoothMovement();
 	}
 
 	void MovementMechanism(){

@@ -192,15 +192,15 @@ public class ScriptInterface : MonoBehaviour
     }
 
     public void InApp_BuyConsumable(int index){
-        CustomIAP.Access.BuyConsumable();
+        CustomIAP.Access.BuyConsumable(index);
     }
 
     public void InApp_BuyNonConsumable(int index){
-        CustomIAP.Access.BuyNonConsumable();
+        CustomIAP.Access.BuyNonConsumable(index);
     }
 
     public void InApp_BuySubscription(int index){
-        CustomIAP.Access.BuySubscription();
+        CustomIAP.Access.BuySubscription(index);
     }
 
     public void RealTime_StartQuickGame(){

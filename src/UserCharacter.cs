@@ -31,6 +31,7 @@ public class UserCharacter : MonoBehaviour
 	private void Awake()
 	{
 		navAgent = GetComponent<NavMeshAgent>();
+		userDataStorage = GetComponent<UserDataStorage>();
 		animComp = transform.Find("Model").GetComponent<Animator>();
 		raycastObject = transform.Find("Raycast");
 		forwardObject = transform.Find("Forward");

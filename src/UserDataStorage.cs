@@ -47,6 +47,7 @@ public class UserDataStorage : MonoBehaviour
 	{
 		characterStatus = transform.GetComponentInChildren<CharacterStatus>();
 		soundEffect = transform.Find("Sounds");
+		userCharacter = GetComponent<UserCharacter>();
 
 		// Play the entered sound effect instantly if it is not auto spawned character.
 		if (userCharacter != null || GetComponent<AICharacter>() != null)

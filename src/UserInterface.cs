@@ -33,11 +33,40 @@ public class UserInterface : MonoBehaviour
     public float moveSpeed = 7;
     [Range(7, 27)]
     public float scrollSpeed = 17;
+    private float castTime;
+    private bool moving;
 
     private void Awake()
 	{
         CustomRefereces.Access.characterSpawner.InitializeCharacters();
         CustomRefereces.Access.SelectMainDisplay("MenuDisplay").SetActive(true);
+    }
+
+    /// <summary>
+    /// The local player's movement input becomes movement data castPerSec times a second: while
+    /// moving, a destination elasticity ahead with the cast marker castMaxDistance ahead; on
+    /// stopping, one idle update facing the Forward child, where the hero comes to a halt.
+    /// </summary>
+    private void Update()
+    {
+        if (userCharacter == null) return;
+        direction = new Vector2(Input.GetAxis("Horizontal"), Input.GetAxis("Vertical"));
+        castTime += Time.deltaTime;
+        if (castTime < 1.0f / castPerSec) return;
+        castTime = 0;
+
+        Vector3 ahead = new Vector3(direction.x, 0, direction.y).normalized;
+        Vector3 position = userCharacter.transform.position;
+        if (direction.magnitude > 0)
+        {
+            moving = true;
+            SendMovementData(false, position + ahead * elasticity, position + ahead * castMaxDistance);
+        }
+        else if (moving)
+        {
+            moving = false;
+            SendMovementData(true, userCharacter.forwardObject.position, userCharacter.navAgent.destination);
+        }
     }
 
     public void StartCharSelect()

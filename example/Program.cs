@@ -133,8 +133,9 @@ public static class Program
 		string[] debug = ui.Find("Debug").GetComponent<Text>().text.Split('\n');
 		shown += "debug\n" + string.Concat(debug.Take(8).Where(l => l.Length > 0).Select(l => "  " + l + "\n"));
 		foreach (UserDataStorage character in UnityEngine.Object.FindObjectsOfType<UserDataStorage>())
-			shown += string.Format("{0} {1} health {2}/{3} level {4} exp {5} at {6}{7}\n", character.name, character.teamName, character.currentHealth,
-				character.maximumHealth, character.level, character.currentExp, character.transform.position, character.isKilled ? " killed" : string.Empty);
+			shown += string.Format("{0} {1} health {2}/{3} level {4} exp {5} at {6} {7}{8}\n", character.name, character.teamName, character.currentHealth,
+				character.maximumHealth, character.level, character.currentExp, character.transform.position,
+				character.GetComponentInChildren<Animator>().currentState, character.isKilled ? " killed" : string.Empty);
 		return shown;
 	}
 }

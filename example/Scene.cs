@@ -136,15 +136,24 @@ public static class Scene
 			At(Node("Forward", hero), 0, 1);
 			return Asset(hero.gameObject);
 		}).ToArray();
-		Transform minion = character("Minion", "Untagged", new[] { weapon("Claw", 0.6f) });
-		minion.gameObject.AddComponent<SphereCollider>().isTrigger = true;
-		minion.gameObject.AddComponent<AICharacter>().maxIdleDistance = 4;
-		Transform detection = Node("Detection", minion).transform;
-		Node("Line", detection);
-		UserDataStorage minionData = minion.GetComponent<UserDataStorage>();
-		minionData.autoAdjust = false;
-		minionData.currentHealth = minionData.maximumHealth = 200;
-		spawner.minionPrefab = Asset(minion.gameObject);
+		// Team0's minions push along the lane to the enemy base; Team1's guard their own.
+		Transform lane = Node("Lane").transform;
+		for (int z = -10; z <= 15; z += 5) At(Node("Waypoint", lane), 0, z).localPosition += Vector3.up * 5;
+		spawner.minionPrefabs = new[] { "Minion0", "Minion1" }.Select(name =>
+		{
+			Transform minion = character(name, "Untagged", new[] { weapon("Claw", 0.6f) });
+			minion.gameObject.AddComponent<SphereCollider>().isTrigger = true;
+			AICharacter ai = minion.gameObject.AddComponent<AICharacter>();
+			ai.maxIdleDistance = 4;
+			ai.pathFollow = name == "Minion0";
+			ai.pathPrefab = lane;
+			ai.fastPathTravel = true;
+			Node("Line", Node("Detection", minion).transform);
+			UserDataStorage minionData = minion.GetComponent<UserDataStorage>();
+			minionData.autoAdjust = false;
+			minionData.currentHealth = minionData.maximumHealth = 200;
+			return Asset(minion.gameObject);
+		}).ToArray();
 		foreach (Transform headMaster in spawner.headMasterPrefabs) Asset(headMaster.gameObject);
 
 		EngineHost.Load();

@@ -11,7 +11,7 @@ public class CharacterSpawner : MonoBehaviour
 	[Header("PREFABS")]
 	public Transform[] headMasterPrefabs;
 	public Transform[] heroPrefabs;
-	public Transform minionPrefab;
+	public Transform[] minionPrefabs;
 	[Header("SELECTION")]
 	public Dropdown heroChoice;
 	public Dropdown weaponChoice;
@@ -63,12 +63,14 @@ public class CharacterSpawner : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A minion of the team near its spawn; it stays a clone until Initialized.
+	/// A minion of the team near its spawn, from the minion prefab of that spawn; it stays a clone
+	/// until Initialized.
 	/// </summary>
 	public AICharacter SpawnMinion(string minionName, string teamName)
 	{
-		Vector3 spawn = teamSpawns[teamName.Contains("Team0") ? 0 : 1].position;
-		Transform minion = Instantiate(minionPrefab, spawn + new Vector3(Random.Range(-3f, 3f), 0, Random.Range(-3f, 3f)), Quaternion.identity);
+		int side = teamName.Contains("Team0") ? 0 : 1;
+		Vector3 spawn = teamSpawns[side].position;
+		Transform minion = Instantiate(minionPrefabs[side], spawn + new Vector3(Random.Range(-3f, 3f), 0, Random.Range(-3f, 3f)), Quaternion.identity);
 		minion.name = minionName;
 		minion.GetComponent<UserDataStorage>().teamName = teamName;
 		return minion.GetComponent<AICharacter>();

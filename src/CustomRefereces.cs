@@ -63,13 +63,16 @@ public class CustomRefereces
 
 	/// <summary>
 	/// Starts the offline match: the field again, the hero chosen in SelectDisplay for the local
-	/// player in Team0 with its minions, the game camera and GameDisplay.
+	/// player in Team0 with its minions, as many Team1 minions against them, the game camera and
+	/// GameDisplay.
 	/// </summary>
 	public void SelectedCharacter()
 	{
 		characterSpawner.DeleteAllCharacters();
 		characterSpawner.InitializeCharacters();
 		characterSpawner.SpawnHero("Player", 0, true);
+		for (int i = 0; i < userInterface.minionsPerChar; i++)
+			characterSpawner.SpawnMinion("Enemy_Minion" + i, "Team1").Initialized();
 		customCameras.SwitchCamera("GameCamera");
 		SelectMainDisplay("GameDisplay").SetActive(true);
 	}

@@ -156,11 +156,6 @@ public class CustomCloudSave
 			else
 			{
 				string[] cloudData = (metadata.Filename + ":" + Encoding.UTF8.GetString(data)).Split(':');
-				if (cloudData.Length < 6)
-				{
-					UpdateDebugMessage("The saved data of " + metadata.Filename + " is incomplete!");
-					return;
-				}
 				CallbackCloudSave.Access.Process_CloudDataToGame(cloudData);
 				UpdateDebugMessage("Successfully loaded your data from " + metadata.Filename + "!");
 			}

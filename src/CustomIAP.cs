@@ -32,20 +32,11 @@ public class CustomIAP : IStoreListener
 		scriptInterface.UpdateDebugMessage(newMessage);
 	}
 
-	public bool IsInitialized()
-	{
-		return storeController != null;
-	}
-
 	/// <summary>
-	/// Registers every non-empty product id with the store. A second call after success does nothing.
+	/// Registers every product id with the store.
 	/// </summary>
 	public void Initialize()
 	{
-		if (IsInitialized())
-		{
-			return;
-		}
 		ConfigurationBuilder builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
 		AddProducts(builder, scriptInterface.consumableId, ProductType.Consumable);
 		AddProducts(builder, scriptInterface.nonConsumableId, ProductType.NonConsumable);
@@ -55,50 +46,38 @@ public class CustomIAP : IStoreListener
 
 	private void AddProducts(ConfigurationBuilder builder, string[] ids, ProductType type)
 	{
-		if (ids == null)
-		{
-			return;
-		}
 		foreach (string id in ids)
 		{
-			if (!string.IsNullOrEmpty(id))
-			{
-				builder.AddProduct(id, type);
-			}
+			builder.AddProduct(id, type);
 		}
 	}
 
 	public void BuyConsumable(int index)
 	{
-		BuyProduct(scriptInterface.consumableId, index, "consumable");
+		BuyProduct(scriptInterface.consumableId[index]);
 	}
 
 	public void BuyNonConsumable(int index)
 	{
-		BuyProduct(scriptInterface.nonConsumableId, index, "non-consumable");
+		BuyProduct(scriptInterface.nonConsumableId[index]);
 	}
 
 	public void BuySubscription(int index)
 	{
-		BuyProduct(scriptInterface.subscriptionId, index, "subscription");
+		BuyProduct(scriptInterface.subscriptionId[index]);
 	}
 
-	private void BuyProduct(string[] ids, int index, string kind)
+	private void BuyProduct(string productId)
 	{
-		if (!IsInitialized())
+		if (storeController == null)
 		{
 			UpdateDebugMessage("IAP purchase failed: the store is not initialized.");
 			return;
 		}
-		if (ids == null || index < 0 || index >= ids.Length || string.IsNullOrEmpty(ids[index]))
-		{
-			UpdateDebugMessage("IAP purchase failed: no " + kind + " product at index " + index + ".");
-			return;
-		}
-		Product product = storeController.products.WithID(ids[index]);
+		Product product = storeController.products.WithID(productId);
 		if (product == null || !product.availableToPurchase)
 		{
-			UpdateDebugMessage("IAP purchase failed: product " + ids[index] + " is not available.");
+			UpdateDebugMessage("IAP purchase failed: product " + productId + " is not available.");
 			return;
 		}
 		UpdateDebugMessage("IAP purchasing " + product.definition.id);
@@ -124,7 +103,6 @@ public class CustomIAP : IStoreListener
 
 	public void OnPurchaseFailed(Product product, PurchaseFailureReason reason)
 	{
-		string id = product != null ? product.definition.id : "(unknown)";
-		UpdateDebugMessage("IAP purchase failed: " + id + ", reason: " + reason);
+		UpdateDebugMessage("IAP purchase failed: " + product.definition.id + ", reason: " + reason);
 	}
 }

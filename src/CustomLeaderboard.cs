@@ -48,7 +48,7 @@ public class CustomLeaderboard
 		if (CheckAuthenticated())
 		{
 			UserCharacter hero = CustomRefereces.Access.userInterface.userCharacter;
-			if (hero == null || hero.userDataStorage == null)
+			if (hero == null)
 			{
 				UpdateDebugMessage("Play a match to get a score!");
 				return;

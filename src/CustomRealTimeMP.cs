@@ -195,18 +195,10 @@ public class CustomRealTimeMP : RealTimeMultiplayerListener
 		return participantIds.Select(FindParticipant).ToList();
 	}
 
-	/// <summary>
-	/// Messages of an unknown kind are dropped.
-	/// </summary>
 	public void OnRealTimeMessageReceived(bool isReliable, string senderId, byte[] data)
 	{
 		string[] entries = Encoding.UTF8.GetString(data).Split(Separator);
 		string kind = entries[0];
-		if (kind != GameKind && kind != MessageKind && kind != MovementKind && kind != ActionKind)
-		{
-			UpdateDebugMessage("Dropped an update of unknown kind from " + senderId + "!");
-			return;
-		}
 		bool isMessage = kind == GameKind || kind == MessageKind;
 		bool isPrimary = kind == GameKind || kind == MovementKind;
 		CallbackRealTimeMP.Access.ReceivedGameUpdates(isMessage, isPrimary, FindParticipant(senderId), entries.Skip(1).ToArray());

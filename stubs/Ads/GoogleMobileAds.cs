@@ -5,119 +5,119 @@ using System;
 
 namespace GoogleMobileAds.Api
 {
-    public class AdRequest
-    {
-        private AdRequest() { }
+	public class AdRequest
+	{
+		private AdRequest() { }
 
-        public class Builder
-        {
-            public Builder AddKeyword(string keyword) { return this; }
-            public AdRequest Build() { return new AdRequest(); }
-        }
-    }
+		public class Builder
+		{
+			public Builder AddKeyword(string keyword) { return this; }
+			public AdRequest Build() { return new AdRequest(); }
+		}
+	}
 
-    public class AdSize
-    {
-        public static readonly AdSize SmartBanner = new AdSize();
-    }
+	public class AdSize
+	{
+		public static readonly AdSize SmartBanner = new AdSize();
+	}
 
-    public enum AdPosition { Top, Bottom }
+	public enum AdPosition { Top, Bottom }
 
-    public class AdFailedToLoadEventArgs : EventArgs
-    {
-        public string Message { get; set; }
-    }
+	public class AdFailedToLoadEventArgs : EventArgs
+	{
+		public string Message { get; set; }
+	}
 
-    public class Reward : EventArgs
-    {
-        public string Type { get; set; }
-        public double Amount { get; set; }
-    }
+	public class Reward : EventArgs
+	{
+		public string Type { get; set; }
+		public double Amount { get; set; }
+	}
 
-    /// <summary>Common load/show state of the stand-in ad kinds (not part of AdMob's API).</summary>
-    public abstract class AdStandIn
-    {
-        protected bool loaded;
+	/// <summary>Common load/show state of the stand-in ad kinds (not part of AdMob's API).</summary>
+	public abstract class AdStandIn
+	{
+		protected bool loaded;
 #pragma warning disable CS0067 // OnAdLeavingApplication: nobody leaves the app here
-        public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdClosed, OnAdLeavingApplication;
+		public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdClosed, OnAdLeavingApplication;
 #pragma warning restore CS0067
-        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+		public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
 
-        internal AdStandIn() { }
+		internal AdStandIn() { }
 
-        protected void Load(string adUnitId)
-        {
-            loaded = !string.IsNullOrEmpty(adUnitId);
-            if (loaded) Raise(OnAdLoaded);
-            else if (OnAdFailedToLoad != null)
-                OnAdFailedToLoad(this, new AdFailedToLoadEventArgs { Message = "No fill: empty ad unit id" });
-        }
+		protected void Load(string adUnitId)
+		{
+			loaded = !string.IsNullOrEmpty(adUnitId);
+			if (loaded) Raise(OnAdLoaded);
+			else if (OnAdFailedToLoad != null)
+				OnAdFailedToLoad(this, new AdFailedToLoadEventArgs { Message = "No fill: empty ad unit id" });
+		}
 
-        protected void Raise(EventHandler<EventArgs> handler) { if (handler != null) handler(this, EventArgs.Empty); }
-        protected void RaiseOpening() { Raise(OnAdOpening); }
-        protected void RaiseClosed() { Raise(OnAdClosed); }
+		protected void Raise(EventHandler<EventArgs> handler) { if (handler != null) handler(this, EventArgs.Empty); }
+		protected void RaiseOpening() { Raise(OnAdOpening); }
+		protected void RaiseClosed() { Raise(OnAdClosed); }
 
-        public bool IsLoaded() { return loaded; }
-    }
+		public bool IsLoaded() { return loaded; }
+	}
 
-    public class BannerView : AdStandIn
-    {
-        private readonly string adUnitId;
-        private bool destroyed;
+	public class BannerView : AdStandIn
+	{
+		private readonly string adUnitId;
+		private bool destroyed;
 
-        public BannerView(string adUnitId, AdSize size, AdPosition position) { this.adUnitId = adUnitId; }
+		public BannerView(string adUnitId, AdSize size, AdPosition position) { this.adUnitId = adUnitId; }
 
-        public void LoadAd(AdRequest request) { if (!destroyed) Load(adUnitId); }
-        public void Destroy() { destroyed = true; loaded = false; }
-    }
+		public void LoadAd(AdRequest request) { if (!destroyed) Load(adUnitId); }
+		public void Destroy() { destroyed = true; loaded = false; }
+	}
 
-    public class InterstitialAd : AdStandIn
-    {
-        private readonly string adUnitId;
+	public class InterstitialAd : AdStandIn
+	{
+		private readonly string adUnitId;
 
-        public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
+		public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
 
-        public void LoadAd(AdRequest request) { Load(adUnitId); }
+		public void LoadAd(AdRequest request) { Load(adUnitId); }
 
-        public void Show()
-        {
-            if (!loaded) return;
-            loaded = false;
-            RaiseOpening();
-            RaiseClosed();
-        }
-    }
+		public void Show()
+		{
+			if (!loaded) return;
+			loaded = false;
+			RaiseOpening();
+			RaiseClosed();
+		}
+	}
 
-    public class RewardBasedVideoAd : AdStandIn
-    {
-        public static readonly RewardBasedVideoAd Instance = new RewardBasedVideoAd();
-        public event EventHandler<EventArgs> OnAdStarted;
-        public event EventHandler<Reward> OnAdRewarded;
+	public class RewardBasedVideoAd : AdStandIn
+	{
+		public static readonly RewardBasedVideoAd Instance = new RewardBasedVideoAd();
+		public event EventHandler<EventArgs> OnAdStarted;
+		public event EventHandler<Reward> OnAdRewarded;
 
-        private RewardBasedVideoAd() { }
+		private RewardBasedVideoAd() { }
 
-        public void LoadAd(AdRequest request, string adUnitId) { Load(adUnitId); }
+		public void LoadAd(AdRequest request, string adUnitId) { Load(adUnitId); }
 
-        public void Show()
-        {
-            if (!loaded) return;
-            loaded = false;
-            RaiseOpening();
-            Raise(OnAdStarted);
-            if (OnAdRewarded != null) OnAdRewarded(this, new Reward { Type = "coins", Amount = 1 });
-            RaiseClosed();
-        }
-    }
+		public void Show()
+		{
+			if (!loaded) return;
+			loaded = false;
+			RaiseOpening();
+			Raise(OnAdStarted);
+			if (OnAdRewarded != null) OnAdRewarded(this, new Reward { Type = "coins", Amount = 1 });
+			RaiseClosed();
+		}
+	}
 
-    public interface IInAppPurchaseResult
-    {
-        void FinishPurchase();
-    }
+	public interface IInAppPurchaseResult
+	{
+		void FinishPurchase();
+	}
 
-    public interface IDefaultInAppPurchaseProcessor
-    {
-        void ProcessCompletedInAppPurchase(IInAppPurchaseResult result);
-        bool IsValidPurchase(string sku);
-        string AndroidPublicKey { get; }
-    }
+	public interface IDefaultInAppPurchaseProcessor
+	{
+		void ProcessCompletedInAppPurchase(IInAppPurchaseResult result);
+		bool IsValidPurchase(string sku);
+		string AndroidPublicKey { get; }
+	}
 }

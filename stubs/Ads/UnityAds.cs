@@ -4,32 +4,32 @@ using System;
 
 namespace UnityEngine.Advertisements
 {
-    public enum ShowResult { Failed, Skipped, Finished }
+	public enum ShowResult { Failed, Skipped, Finished }
 
-    public class ShowOptions
-    {
-        public Action<ShowResult> resultCallback { get; set; }
-    }
+	public class ShowOptions
+	{
+		public Action<ShowResult> resultCallback { get; set; }
+	}
 
-    public static class Advertisement
-    {
-        public static bool isSupported { get { return true; } }
-        public static bool isInitialized { get; private set; }
+	public static class Advertisement
+	{
+		public static bool isSupported { get { return true; } }
+		public static bool isInitialized { get; private set; }
 
-        public static void Initialize(string gameId)
-        {
-            if (!string.IsNullOrEmpty(gameId)) isInitialized = true;
-        }
+		public static void Initialize(string gameId)
+		{
+			if (!string.IsNullOrEmpty(gameId)) isInitialized = true;
+		}
 
-        public static bool IsReady(string placementId)
-        {
-            return isInitialized && !string.IsNullOrEmpty(placementId);
-        }
+		public static bool IsReady(string placementId)
+		{
+			return isInitialized && !string.IsNullOrEmpty(placementId);
+		}
 
-        public static void Show(string placementId, ShowOptions options)
-        {
-            ShowResult result = IsReady(placementId) ? ShowResult.Finished : ShowResult.Failed;
-            if (options != null && options.resultCallback != null) options.resultCallback(result);
-        }
-    }
+		public static void Show(string placementId, ShowOptions options)
+		{
+			ShowResult result = IsReady(placementId) ? ShowResult.Finished : ShowResult.Failed;
+			if (options != null && options.resultCallback != null) options.resultCallback(result);
+		}
+	}
 }

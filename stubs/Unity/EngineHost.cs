@@ -180,7 +180,7 @@ namespace UnityEngine
 			foreach (KeyValuePair<Object, Object> pair in copies.Where(p => p.Key is Component && !(p.Key is Transform)))
 				for (Type type = pair.Key.GetType(); type != typeof(Component); type = type.BaseType)
 					foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-						if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsInitOnly && !field.IsNotSerialized)
+						if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsInitOnly && !field.IsDefined(typeof(NonSerializedAttribute)))
 							field.SetValue(pair.Value, Remap(field.GetValue(pair.Key), copies));
 			copy.name = source.name + "(Clone)";
 			copy.transform.localPosition = position ?? source.transform.position;

@@ -32,6 +32,8 @@ public class UserCharacter : MonoBehaviour
 	{
 		navAgent = GetComponent<NavMeshAgent>();
 		userDataStorage = GetComponent<UserDataStorage>();
+		// A clone stays where it appears until movement data arrives.
+		newPosition = transform.position;
 		animComp = transform.Find("Model").GetComponent<Animator>();
 		raycastObject = transform.Find("Raycast");
 		forwardObject = transform.Find("Forward");

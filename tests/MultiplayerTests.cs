@@ -114,6 +114,7 @@ public class MultiplayerTests
 			Vector3 appeared = minion.transform.position;
 			Assert.True(minion.isClonePrefab);
 			zed.Until(() => Vector3.Distance(minion.transform.position, appeared) > 0.5f);
+			Assert.Equal(new Vector3(0, 0, 10), GameObject.Find("p_Zed").transform.position);
 			Game.Character("p_Tess_Minion0").GetComponent<AICharacter>().PerformAttack(3);
 			zed.Expect(@"p_Tess_Minion0 Team0 .* AttackB");
 

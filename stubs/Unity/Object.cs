@@ -56,7 +56,6 @@ namespace UnityEngine
 			if (inScene) EngineHost.roots.Add(this);
 		}
 
-		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return active; } }
 		public bool activeInHierarchy { get { return active && (transform.parent is null || transform.parent.gameObject.activeInHierarchy); } }
 		internal bool isAsset { get { return transform.root.gameObject.asset; } }

@@ -182,6 +182,7 @@ public class CustomAdmob
         interstitial.OnAdOpening += this.HandleInterstitialOpened;
         interstitial.OnAdClosed += this.HandleInterstitialClosed;
         interstitial.OnAdLeavingApplication += this.HandleInterstitialLeftApplication;
+        interstitial.SetInAppPurchaseProcessor(new GoogleMobileAdsDemoHandler());
         AdRequest request = createAdRequest();
         interstitial.LoadAd(request);
     }

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -126,6 +127,36 @@ public class ServiceTests
 		Hub.AdsUnity_ShowRewardVideoAds();
 		Assert.Contains("> The reward video ads was successfully shown.", Game.Log.Split('\n')[1]);
 		Assert.Equal(thrown, EngineHost.exceptions.Count);
+	}
+
+	[Fact]
+	public void AnInterstitialOffersTheSettingsProductWhichEndsUnpaid()
+	{
+		Game.Menu();
+		Hub.debugDisplay.text = string.Empty;
+		TextWriter console = Console.Out;
+		StringWriter output = new StringWriter();
+		Console.SetOut(output);
+		try
+		{
+			Environment.SetEnvironmentVariable("ADMOB_IAP_SKU", "other.sku");
+			Hub.AdsAdmob_InterstitiaShow();
+			Assert.Contains("> SKU has not been found! SKU: other.sku", Game.Log);
+			Environment.SetEnvironmentVariable("ADMOB_IAP_SKU", "android.test.purchased");
+			Hub.AdsAdmob_InterstitiaShow();
+			Assert.Contains("Purchase of android.test.purchased not paid", output.ToString());
+			Assert.DoesNotContain("Purchase Succeeded!", Game.Log);
+
+			GoogleMobileAds.Api.InterstitialAd.ApproveNextPurchaseForTest();
+			Hub.AdsAdmob_InterstitiaShow();
+			Assert.Contains("> Purchase Succeeded! Credit user here.", Game.Log);
+			Assert.Contains("Purchase of android.test.purchased finished.", output.ToString());
+		}
+		finally
+		{
+			Console.SetOut(console);
+			Environment.SetEnvironmentVariable("ADMOB_IAP_SKU", null);
+		}
 	}
 
 	[Fact]

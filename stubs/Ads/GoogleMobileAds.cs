@@ -1,6 +1,7 @@
 // Stand-in for AdMob (GoogleMobileAds.Api): banner, interstitial and rewarded video ads that "load"
 // at once (or fail when the ad unit id is empty) and raise their events synchronously on the caller's
-// thread; plus the in-app purchase processor interfaces. Only the members the project calls.
+// thread; plus the in-app purchase processor interfaces and the billing behind an interstitial's offer,
+// which answers unpaid. Only the members the project calls.
 using System;
 
 namespace GoogleMobileAds.Api
@@ -71,11 +72,23 @@ namespace GoogleMobileAds.Api
 		public void Destroy() { destroyed = true; loaded = false; }
 	}
 
+	/// <summary>
+	/// With a purchase processor, a shown interstitial offers the product named by the setting
+	/// ADMOB_IAP_SKU (none without it). A valid one goes to billing, which answers unpaid unless a
+	/// test approved the purchase; a paid one is handed back to the processor to finish.
+	/// </summary>
 	public class InterstitialAd : AdStandIn
 	{
+		private static bool approveNext;
 		private readonly string adUnitId;
+		private IDefaultInAppPurchaseProcessor processor;
 
 		public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
+
+		// For tests only: the next valid purchase an ad offers is paid.
+		public static void ApproveNextPurchaseForTest() { approveNext = true; }
+
+		public void SetInAppPurchaseProcessor(IDefaultInAppPurchaseProcessor processor) { this.processor = processor; }
 
 		public void LoadAd(AdRequest request) { Load(adUnitId); }
 
@@ -84,8 +97,25 @@ namespace GoogleMobileAds.Api
 			if (!loaded) return;
 			loaded = false;
 			RaiseOpening();
+			string sku = Environment.GetEnvironmentVariable("ADMOB_IAP_SKU");
+			if (processor != null && !string.IsNullOrEmpty(sku) && processor.IsValidPurchase(sku))
+			{
+				if (approveNext) processor.ProcessCompletedInAppPurchase(new InAppPurchaseResult(sku));
+				else UnityEngine.Debug.Log("[AdMob] Purchase of " + sku + " not paid: billing declined it.");
+				approveNext = false;
+			}
 			RaiseClosed();
 		}
+	}
+
+	/// <summary>A paid purchase offered by an ad (not part of AdMob's API).</summary>
+	public sealed class InAppPurchaseResult : IInAppPurchaseResult
+	{
+		private readonly string productId;
+
+		internal InAppPurchaseResult(string productId) { this.productId = productId; }
+
+		public void FinishPurchase() { UnityEngine.Debug.Log("[AdMob] Purchase of " + productId + " finished."); }
 	}
 
 	public class RewardBasedVideoAd : AdStandIn

@@ -59,9 +59,9 @@ public static class Scene
 
 		Transform cameras = Node("Cameras").transform;
 		cameras.gameObject.AddComponent<CustomCameras>();
-		cameras.position = new Vector3(0, 12, -14);
-		Node("MenuCamera", cameras);
-		Node("GameCamera", cameras).SetActive(false);
+		foreach (string camera in new[] { "MenuCamera", "GameCamera" })
+			Node(camera, cameras).transform.localPosition = new Vector3(0, 12, -14);
+		cameras.Find("GameCamera").gameObject.SetActive(false);
 
 		CharacterSpawner spawner = Node("Spawner").AddComponent<CharacterSpawner>();
 		spawner.teamSpawns = new[] { At(Node("Spawn0", spawner.transform), 0, -10), At(Node("Spawn1", spawner.transform), 0, 10) };

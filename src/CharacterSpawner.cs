@@ -36,21 +36,27 @@ public class CharacterSpawner : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A hero of the team at its spawn. The local one is the hero and weapon chosen in SelectDisplay;
-	/// it is initialized, becomes the user's character and brings its own minions, announced to the
-	/// room so that the others make clones of them.
+	/// A hero of the team at its spawn, its panel showing its player. The local one is the hero and
+	/// weapon chosen in SelectDisplay, shown with the signed-in player's name and photo; it is
+	/// initialized, becomes the user's character, hides the revive prompt and brings its own minions,
+	/// announced to the room so that the others make clones of them.
 	/// </summary>
-	public UserCharacter SpawnHero(string heroName, int team, bool local)
+	public UserCharacter SpawnHero(string heroName, string playerName, int team, bool local)
 	{
 		Transform hero = Instantiate(heroPrefabs[local ? heroChoice.value : 0], teamSpawns[team == 0 ? 0 : 1].position, Quaternion.identity);
 		hero.name = heroName;
 		UserCharacter character = hero.GetComponent<UserCharacter>();
+		RefreshUserInfo player = CustomRefereces.Access.refreshUserInfos[0];
+		character.userDataStorage.userName = local ? player.userName.text : playerName;
+		character.userDataStorage.userPhoto = local ? player.userPhoto.texture as Texture2D : null;
 		character.userDataStorage.teamName = "Team" + team;
+		character.userDataStorage.characterStatus.UpdateStatus(0);
 		if (character.currentWeapon.weaponList.Length > 1)
 			character.SetWeaponScript(local ? weaponChoice.value : 0);
 		if (local)
 		{
 			character.Initialize();
+			CustomRefereces.Access.userInterface.transform.Find("GameDisplay/Revived").gameObject.SetActive(false);
 			CustomRefereces.Access.userInterface.userCharacter = character;
 			for (int i = 0; i < CustomRefereces.Access.userInterface.minionsPerChar; i++)
 			{

@@ -70,7 +70,7 @@ public class CustomRefereces
 	{
 		characterSpawner.DeleteAllCharacters();
 		characterSpawner.InitializeCharacters();
-		characterSpawner.SpawnHero("Player", 0, true);
+		characterSpawner.SpawnHero("Player", string.Empty, 0, true);
 		for (int i = 0; i < userInterface.minionsPerChar; i++)
 			characterSpawner.SpawnMinion("Enemy_Minion" + i, "Team1").Initialized();
 		customCameras.SwitchCamera("GameCamera");

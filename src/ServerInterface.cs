@@ -71,8 +71,7 @@ public class ServerInterface : MonoBehaviour
 		List<string> ids = PlayGamesPlatform.Instance.RealTime.GetConnectedParticipants()
 			.Select(connected => connected.ParticipantId).OrderBy(id => id, StringComparer.Ordinal).ToList();
 		bool local = participant.ParticipantId == CustomRealTimeMP.Access.GetParticipantSelf().ParticipantId;
-		UserCharacter hero = CustomRefereces.Access.characterSpawner.SpawnHero(participant.ParticipantId, ids.IndexOf(participant.ParticipantId) % 2, local);
-		hero.userDataStorage.userName = participant.DisplayName;
+		CustomRefereces.Access.characterSpawner.SpawnHero(participant.ParticipantId, participant.DisplayName, ids.IndexOf(participant.ParticipantId) % 2, local);
 	}
 
 	/// <summary>

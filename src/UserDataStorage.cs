@@ -212,6 +212,7 @@ public class UserDataStorage : MonoBehaviour
 			if (userCharacter.isClonePrefab == false)
 			{
 				userInterface.userCharacter = clone.GetComponent<UserCharacter>();
+				userInterface.transform.Find("GameDisplay/Revived").gameObject.SetActive(false);
 			}
 			// The old object is destroyed only after the user interface points to the clone.
 			Destroy(userCharacter.gameObject);

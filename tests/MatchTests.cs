@@ -21,6 +21,7 @@ public class MatchTests
 		Game.Run(0.1f);
 		Assert.Equal("GameDisplay", Game.Shown());
 		Assert.True(Game.Find("GameCamera").activeSelf);
+		float height = Game.Find("GameCamera").transform.position.y;
 
 		Game.UI.StartGameMatch(false);
 		Game.Run(0.1f);
@@ -28,6 +29,10 @@ public class MatchTests
 		Assert.Equal(Vector3.zero, CustomRefereces.Access.customCameras.transform.position);
 		Assert.True(Game.Find("MenuCamera").activeSelf && !Game.Find("GameCamera").activeSelf);
 		Assert.Equal(2, Game.All<UserDataStorage>().Length);
+
+		Game.Offline();
+		Assert.True(height > 0, "above the field");
+		Assert.Equal(height, Game.Find("GameCamera").transform.position.y);
 	}
 
 	[Fact]
@@ -182,12 +187,17 @@ public class MatchTests
 
 		Object.FindObjectOfType<UserActions>().Revived();
 		Game.Run(0.1f);
+		Assert.False(Game.Find("Revived").activeSelf);
 		UserCharacter revived = Game.Hero;
 		Assert.NotSame(hero, revived);
 		Assert.True(hero == null, "the body is gone");
 		Assert.Equal(1000, revived.userDataStorage.currentHealth);
 		Assert.Equal(new Vector3(0, 0, -10), revived.transform.position);
 		Assert.Same(revived, revived.userDataStorage.userCharacter);
+
+		revived.userDataStorage.ReceiveDamage(false, "Enemy_Minion0", "Player", 1200);
+		Game.Offline();
+		Assert.False(Game.Find("Revived").activeSelf);
 	}
 
 	[Fact]
@@ -209,7 +219,7 @@ public class MatchTests
 	public void KillingABotGivesExperienceAndLevelsCarryOver()
 	{
 		UserCharacter hero = Game.Offline();
-		UserCharacter bot = CustomRefereces.Access.characterSpawner.SpawnHero("Bot", 1, false);
+		UserCharacter bot = CustomRefereces.Access.characterSpawner.SpawnHero("Bot", "Bot", 1, false);
 		bot.userDataStorage.ReceiveDamage(true, "Player", "Bot", 1000);
 		Assert.True(bot.userDataStorage.isKilled);
 		Assert.Equal(50, hero.userDataStorage.currentExp);
@@ -242,10 +252,13 @@ public class MatchTests
 	[Fact]
 	public void PlayerStatsRefreshTheStatusPanel()
 	{
+		Game.SignIn();
 		UserCharacter hero = Game.Offline();
-		hero.userDataStorage.userName = "Ann";
 		Object.FindObjectOfType<UserActions>().ShowPlayerStats();
-		Assert.Equal("Ann", hero.transform.Find("Status/NameValue").GetComponent<Text>().text);
+		Assert.Equal("Tess", hero.transform.Find("Status/NameValue").GetComponent<Text>().text);
+		Texture photo = hero.transform.Find("Status/PhotoValue").GetComponentInChildren<RawImage>().texture;
+		Assert.NotNull(photo);
+		Assert.Same(CustomRefereces.Access.refreshUserInfos[0].userPhoto.texture, photo);
 	}
 
 	[Fact]

@@ -86,6 +86,7 @@ public class MultiplayerTests
 			zed.Until(() => CustomRealTimeMP.Access.isRoomConnected && GameObject.Find("p_Zed") != null);
 			Assert.Equal("GameDisplay", Game.Shown());
 			Assert.True(GameObject.Find("p_Zed").GetComponent<UserCharacter>().isClonePrefab);
+			Assert.Equal("Zed", GameObject.Find("p_Zed").transform.Find("Status/NameValue").GetComponent<Text>().text);
 			zed.Expect("p_Tess Team0");
 
 			EngineHost.SetAxis("Vertical", 1);

@@ -94,19 +94,23 @@ public class CustomRealTimeMP : RealTimeMultiplayerListener
 		RealTime.LeaveRoom();
 	}
 
+	/// <summary>
+	/// The inbox takes the newest invitation, the one kept here, which is then used up.
+	/// </summary>
 	public void ShowInvitations()
 	{
+		invitation = null;
 		RealTime.AcceptFromInbox(this);
 	}
 
 	public void AcceptInvitation()
 	{
-		CallbackRealTimeMP.Access.HideManualInvitation();
 		if (invitation == null)
 		{
 			UpdateDebugMessage("There is no invitation to accept!");
 			return;
 		}
+		CallbackRealTimeMP.Access.HideManualInvitation();
 		RealTime.AcceptInvitation(invitation.InvitationId, this);
 		invitation = null;
 	}

@@ -80,7 +80,9 @@ public class ServerInterface : MonoBehaviour
 	/// </summary>
 	public void ReceivedGeneralUpdates(bool isMessage, bool isPrimary, Participant sender, string[] updates)
 	{
-		UserCharacter senderHero = Receiver<UserCharacter>(sender.ParticipantId);
+		// A killed hero is still found by its sender's id: its revive arrives while it is killed.
+		GameObject senderObject = GameObject.Find(sender.ParticipantId);
+		UserCharacter senderHero = senderObject == null ? null : senderObject.GetComponent<UserCharacter>();
 		if (!isMessage && senderHero != null)
 		{
 			if (isPrimary)
@@ -95,23 +97,28 @@ public class ServerInterface : MonoBehaviour
 		}
 		else if (isMessage)
 		{
-			if (updates[0] == "Damage")
-				Receiver<UserDataStorage>(updates[2])?.ReceiveDamage(false, updates[1], updates[2], Convert.ToInt32(updates[3]));
+			if (updates[0] == "Damage" && Receiver<UserDataStorage>(updates[2]) != null)
+				Receiver<UserDataStorage>(updates[2]).ReceiveDamage(false, updates[1], updates[2], Convert.ToInt32(updates[3]));
 			if (updates[0] == "Revived" && senderHero != null)
 				senderHero.userDataStorage.ReceivedRevivedData(updates);
-			if (updates[0] == "EneAct")
-				Receiver<AICharacter>(updates[1])?.PerformAttack(Convert.ToInt32(updates[2]));
-			if (updates[0] == "EneMove")
-				Receiver<AICharacter>(updates[1])?.PerformMovement(ReadVector(updates, 2));
+			if (updates[0] == "EneAct" && Receiver<AICharacter>(updates[1]) != null)
+				Receiver<AICharacter>(updates[1]).PerformAttack(Convert.ToInt32(updates[2]));
+			if (updates[0] == "EneMove" && Receiver<AICharacter>(updates[1]) != null)
+				Receiver<AICharacter>(updates[1]).PerformMovement(ReadVector(updates, 2));
 			if (updates[0] == "SpawnMinion")
 				CustomRefereces.Access.characterSpawner.SpawnMinion(updates[1], updates[2]);
 		}
 	}
 
+	/// <summary>
+	/// The living character of that name: a killed one lingers until it is destroyed, beside the one
+	/// respawned under its name.
+	/// </summary>
 	private T Receiver<T>(string objectName) where T : Component
 	{
-		GameObject receiver = GameObject.Find(objectName);
-		return receiver == null ? null : receiver.GetComponent<T>();
+		foreach (UserDataStorage character in FindObjectsOfType<UserDataStorage>())
+			if (character.name == objectName && !character.isKilled) return character.GetComponent<T>();
+		return null;
 	}
 
 	private Vector3 ReadVector(string[] updates, int start)

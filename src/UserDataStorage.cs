@@ -114,6 +114,8 @@ public class UserDataStorage : MonoBehaviour
 			if (fromLocal && userCharacter.isClonePrefab == true)
 			{
 				UserCharacter attacker = GameObject.Find(damageData[1]).GetComponent<UserCharacter>();
+				// A minion's kill gives no hero experience.
+				if (attacker == null) return;
 				attacker.navAgent.Resume();
 				attacker.userDataStorage.ReceiveExperience(expValue);
 			}

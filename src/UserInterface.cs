@@ -45,11 +45,12 @@ public class UserInterface : MonoBehaviour
     /// <summary>
     /// The local player's movement input becomes movement data castPerSec times a second: while
     /// moving, a destination elasticity ahead with the cast marker castMaxDistance ahead; on
-    /// stopping, one idle update facing the Forward child, where the hero comes to a halt.
+    /// stopping, one idle update facing the Forward child, where the hero comes to a halt. Nothing is
+    /// sent while the hero attacks, as the hero ignores moves then.
     /// </summary>
     private void Update()
     {
-        if (userCharacter == null) return;
+        if (userCharacter == null || userCharacter.isAttacking) return;
         direction = new Vector2(Input.GetAxis("Horizontal"), Input.GetAxis("Vertical"));
         castTime += Time.deltaTime;
         if (castTime < 1.0f / castPerSec) return;

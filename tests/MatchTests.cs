@@ -169,11 +169,17 @@ public class MatchTests
 		UserDataStorage minion = Game.Character("Enemy_Minion0");
 		minion.ReceiveDamage(true, "Player", minion.name, 500);
 		Assert.True(minion.isKilled);
-		Game.Run(4);
-		Assert.True(minion == null, "the body is gone");
+		Game.Run(0.1f);
 		UserDataStorage respawned = Game.Character("Enemy_Minion0");
 		Assert.Equal(200, respawned.currentHealth);
 		Assert.False(respawned.GetComponent<AICharacter>().isClonePrefab);
+
+		// Updates for that name reach the respawned minion, not the body.
+		string[] damage = { "Damage", "Player", "Enemy_Minion0", "50" };
+		CustomRefereces.Access.serverInterface.ReceivedGeneralUpdates(true, true, new GooglePlayGames.BasicApi.Multiplayer.Participant("p_Bob", "Bob"), damage);
+		Assert.Equal(150, respawned.currentHealth);
+		Game.Run(4);
+		Assert.True(minion == null, "the body is gone");
 	}
 
 	[Fact]
@@ -222,6 +228,10 @@ public class MatchTests
 		UserCharacter bot = CustomRefereces.Access.characterSpawner.SpawnHero("Bot", "Bot", 1, false);
 		bot.userDataStorage.ReceiveDamage(true, "Player", "Bot", 1000);
 		Assert.True(bot.userDataStorage.isKilled);
+		Assert.Equal(50, hero.userDataStorage.currentExp);
+
+		// A minion's kill gives no hero experience and throws nothing.
+		CustomRefereces.Access.characterSpawner.SpawnHero("Other", "Other", 1, false).userDataStorage.ReceiveDamage(true, "Player_Minion0", "Other", 1000);
 		Assert.Equal(50, hero.userDataStorage.currentExp);
 
 		hero.userDataStorage.ReceiveExperience(980);

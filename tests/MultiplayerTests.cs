@@ -88,13 +88,26 @@ public class MultiplayerTests
 			Assert.True(GameObject.Find("p_Zed").GetComponent<UserCharacter>().isClonePrefab);
 			Assert.Equal("Zed", GameObject.Find("p_Zed").transform.Find("Status/NameValue").GetComponent<Text>().text);
 			zed.Expect("p_Tess Team0");
+			zed.Until(() => GameObject.Find("p_Zed_Minion0") != null);
+			AICharacter minion = GameObject.Find("p_Zed_Minion0").GetComponent<AICharacter>();
+			Vector3 appeared = minion.transform.position;
+			Assert.True(minion.isClonePrefab);
+			zed.Until(() => Vector3.Distance(minion.transform.position, appeared) > 0.5f);
+			Assert.Equal(new Vector3(0, 0, 10), GameObject.Find("p_Zed").transform.position);
 
 			EngineHost.SetAxis("Vertical", 1);
 			zed.Until(() => Game.Hero.transform.position.z > -7);
 			EngineHost.SetAxis("Vertical", 0);
 			zed.Expect(@"p_Tess Team0 .* at \(\S+, \S+, (\S+)\)", position => float.Parse(position.Groups[1].Value) > -8);
+			// Moving while attacking: both copies keep the hero in the same place.
 			EngineHost.PressKey(KeyCode.Keypad5);
+			EngineHost.SetAxis("Horizontal", 1);
+			Game.Run(0.9f);
+			EngineHost.SetAxis("Horizontal", 0);
 			zed.Expect(@"p_Tess Team0 .* Attack\b");
+			zed.Expect(@"p_Tess Team0 .* at \((\S+), \S+, (\S+)\)", position =>
+				Math.Abs(float.Parse(position.Groups[1].Value) - Game.Hero.transform.position.x) < 0.2f
+				&& Math.Abs(float.Parse(position.Groups[2].Value) - Game.Hero.transform.position.z) < 0.2f);
 
 			Game.Character("p_Zed").ReceiveDamage(true, "p_Tess", "p_Zed", 1200);
 			Assert.Equal(50, Game.Hero.userDataStorage.currentExp);
@@ -110,12 +123,6 @@ public class MultiplayerTests
 			UnityEngine.Object.FindObjectOfType<CustomChatbox>().SendHumanMessage();
 			zed.Expect("Tess: hi");
 
-			zed.Until(() => GameObject.Find("p_Zed_Minion0") != null);
-			AICharacter minion = GameObject.Find("p_Zed_Minion0").GetComponent<AICharacter>();
-			Vector3 appeared = minion.transform.position;
-			Assert.True(minion.isClonePrefab);
-			zed.Until(() => Vector3.Distance(minion.transform.position, appeared) > 0.5f);
-			Assert.Equal(new Vector3(0, 0, 10), GameObject.Find("p_Zed").transform.position);
 			Game.Character("p_Tess_Minion0").GetComponent<AICharacter>().PerformAttack(3);
 			zed.Expect(@"p_Tess_Minion0 Team0 .* AttackB");
 
@@ -143,6 +150,16 @@ public class MultiplayerTests
 			Hub.RealTime_AcceptInvitation(true);
 			zed.Until(() => GameObject.Find("p_Zed") != null);
 			zed.Expect("p_Tess Team0");
+
+			// Taken from the inbox, the invitation is used up: a later accept leaves the match alone.
+			zed.Say("click ScriptInterface RealTime_StartCustomGame");
+			zed.Until(() => Game.Shown() == "InvitesDisplay");
+			Hub.RealTime_ShowInvitations();
+			zed.Until(() => CustomRealTimeMP.Access.isRoomConnected);
+			Hub.RealTime_AcceptInvitation(true);
+			Game.Run(0.5f);
+			Assert.True(CustomRealTimeMP.Access.isRoomConnected);
+			Assert.Equal("GameDisplay", Game.Shown());
 			Hub.RealTime_QuitCurrentGame();
 			Assert.Equal("FinishedDisplay", Game.Shown());
 		}

@@ -6,7 +6,8 @@
 //   type <object> <text>                text into an input field, or an option index into a dropdown
 //   wait <seconds>                      let the game run
 //   look                                the active displays and their texts, the debug messages,
-//                                       the characters with health and position
+//                                       the active camera, the characters with health, position
+//                                       and the name (and photo) on their panel
 // Objects are named as in the scene, or by the end of a path such as LocalSavedContent/Name.
 using System;
 using System.Diagnostics;
@@ -132,10 +133,18 @@ public static class Program
 		}
 		string[] debug = ui.Find("Debug").GetComponent<Text>().text.Split('\n');
 		shown += "debug\n" + string.Concat(debug.Take(8).Where(l => l.Length > 0).Select(l => "  " + l + "\n"));
+		Transform cameras = UnityEngine.Object.FindObjectOfType<CustomCameras>().transform;
+		for (int i = 0; i < cameras.childCount; i++)
+			if (cameras.GetChild(i).gameObject.activeSelf) shown += "camera " + cameras.GetChild(i).name + " at " + cameras.GetChild(i).position + "\n";
 		foreach (UserDataStorage character in UnityEngine.Object.FindObjectsOfType<UserDataStorage>())
-			shown += string.Format("{0} {1} health {2}/{3} level {4} exp {5} at {6} {7}{8}\n", character.name, character.teamName, character.currentHealth,
+		{
+			CharacterStatus panel = character.characterStatus;
+			shown += string.Format("{0} {1} health {2}/{3} level {4} exp {5} at {6} {7}{8}", character.name, character.teamName, character.currentHealth,
 				character.maximumHealth, character.level, character.currentExp, character.transform.position,
 				character.GetComponentInChildren<Animator>().currentState, character.isKilled ? " killed" : string.Empty);
+			if (panel.userName != null && panel.userName.text.Length > 0) shown += ", panel: " + panel.userName.text + (panel.userPhoto.texture != null ? " with photo" : string.Empty);
+			shown += "\n";
+		}
 		return shown;
 	}
 }

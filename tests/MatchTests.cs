@@ -127,6 +127,8 @@ public class MatchTests
 		foreach (AICharacter other in Game.All<AICharacter>()) Object.Destroy(other.gameObject);
 		AICharacter guard = CustomRefereces.Access.characterSpawner.SpawnMinion("Guard", "Team1");
 		guard.Initialized();
+		// No wander: each new heading would turn the detection sweep, so the hero would be found late or by luck.
+		guard.maxIdleDistance = 0;
 		guard.transform.position = new Vector3(0, 0, -6);
 		Game.Run(8);
 		Assert.Equal("Player", guard.targetTreat.name);

@@ -95,19 +95,22 @@ public class MultiplayerTests
 			zed.Until(() => Vector3.Distance(minion.transform.position, appeared) > 0.5f);
 			Assert.Equal(new Vector3(0, 0, 10), GameObject.Find("p_Zed").transform.position);
 
+			Action samePlace = () => zed.Expect(@"p_Tess Team0 .* at \((\S+), \S+, (\S+)\)", position =>
+				Math.Abs(float.Parse(position.Groups[1].Value) - Game.Hero.transform.position.x) < 0.2f
+				&& Math.Abs(float.Parse(position.Groups[2].Value) - Game.Hero.transform.position.z) < 0.2f);
+			// Stopping before the centre, the hero coasts across it: the clone turns from the opposite side.
 			EngineHost.SetAxis("Vertical", 1);
-			zed.Until(() => Game.Hero.transform.position.z > -7);
+			zed.Until(() => Game.Hero.transform.position.z > -1);
 			EngineHost.SetAxis("Vertical", 0);
-			zed.Expect(@"p_Tess Team0 .* at \(\S+, \S+, (\S+)\)", position => float.Parse(position.Groups[1].Value) > -8);
+			samePlace();
+			Assert.True(Game.Hero.transform.position.z > 1);
 			// Moving while attacking: both copies keep the hero in the same place.
 			EngineHost.PressKey(KeyCode.Keypad5);
 			EngineHost.SetAxis("Horizontal", 1);
 			Game.Run(0.9f);
 			EngineHost.SetAxis("Horizontal", 0);
 			zed.Expect(@"p_Tess Team0 .* Attack\b");
-			zed.Expect(@"p_Tess Team0 .* at \((\S+), \S+, (\S+)\)", position =>
-				Math.Abs(float.Parse(position.Groups[1].Value) - Game.Hero.transform.position.x) < 0.2f
-				&& Math.Abs(float.Parse(position.Groups[2].Value) - Game.Hero.transform.position.z) < 0.2f);
+			samePlace();
 
 			Game.Character("p_Zed").ReceiveDamage(true, "p_Tess", "p_Zed", 1200);
 			Assert.Equal(50, Game.Hero.userDataStorage.currentExp);

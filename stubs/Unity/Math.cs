@@ -56,6 +56,8 @@ namespace UnityEngine
 			Vector3 from = a / lengthA, to = b / lengthB;
 			float dot = Mathf.Clamp(Dot(from, to), -1, 1);
 			Vector3 across = (to - from * dot).normalized;
+			// Opposite directions turn through one perpendicular to the first.
+			if (across == zero && dot < 0) across = Cross(from, Math.Abs(from.y) < 0.9f ? up : forward).normalized;
 			double angle = Math.Acos(dot) * t;
 			Vector3 direction = across == zero ? Lerp(from, to, t).normalized : from * (float)Math.Cos(angle) + across * (float)Math.Sin(angle);
 			return direction * (lengthA + (lengthB - lengthA) * t);

@@ -44,12 +44,16 @@ public class ServerInterface : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Players who join later get their hero.
+	/// Players who join later get their hero, and this player's living minions are announced again
+	/// so that they make clones of them.
 	/// </summary>
 	public void ConnectParticipant(List<Participant> participants)
 	{
 		foreach (Participant participant in participants)
 			if (GameObject.Find(participant.ParticipantId) == null) SpawnParticipant(participant);
+		foreach (AICharacter minion in FindObjectsOfType<AICharacter>())
+			if (!minion.isClonePrefab && !minion.GetComponent<UserDataStorage>().isKilled)
+				CustomRefereces.Access.userInterface.SendGameData(new string[] { "SpawnMinion", minion.name, minion.GetComponent<UserDataStorage>().teamName });
 	}
 
 	/// <summary>
@@ -105,7 +109,7 @@ public class ServerInterface : MonoBehaviour
 				Receiver<AICharacter>(updates[1]).PerformAttack(Convert.ToInt32(updates[2]));
 			if (updates[0] == "EneMove" && Receiver<AICharacter>(updates[1]) != null)
 				Receiver<AICharacter>(updates[1]).PerformMovement(ReadVector(updates, 2));
-			if (updates[0] == "SpawnMinion")
+			if (updates[0] == "SpawnMinion" && Receiver<AICharacter>(updates[1]) == null)
 				CustomRefereces.Access.characterSpawner.SpawnMinion(updates[1], updates[2]);
 		}
 	}

@@ -180,6 +180,10 @@ public class MatchTests
 		string[] damage = { "Damage", "Player", "Enemy_Minion0", "50" };
 		CustomRefereces.Access.serverInterface.ReceivedGeneralUpdates(true, true, new GooglePlayGames.BasicApi.Multiplayer.Participant("p_Bob", "Bob"), damage);
 		Assert.Equal(150, respawned.currentHealth);
+		// An announcement of a minion that lives makes no second one.
+		string[] spawn = { "SpawnMinion", "Enemy_Minion0", "Team1" };
+		CustomRefereces.Access.serverInterface.ReceivedGeneralUpdates(true, true, new GooglePlayGames.BasicApi.Multiplayer.Participant("p_Bob", "Bob"), spawn);
+		Assert.Single(Game.All<UserDataStorage>(), c => c.name == "Enemy_Minion0" && !c.isKilled);
 		Game.Run(4);
 		Assert.True(minion == null, "the body is gone");
 	}

@@ -129,6 +129,14 @@ public class MultiplayerTests
 			Game.Character("p_Tess_Minion0").GetComponent<AICharacter>().PerformAttack(3);
 			zed.Expect(@"p_Tess_Minion0 Team0 .* AttackB");
 
+			// Zed leaves and quick-games again: the minions already running reach his copy.
+			zed.Say("click ScriptInterface RealTime_QuitCurrentGame");
+			zed.Until(() => GameObject.Find("p_Zed") == null);
+			zed.Say("click ScriptInterface RealTime_StartQuickGame");
+			zed.Until(() => GameObject.Find("p_Zed") != null);
+			zed.Expect(@"p_Tess_Minion0 Team0");
+			zed.Expect(@"p_Tess_Minion1 Team0");
+
 			Game.Character("HeadMaster1").ReceiveDamage(true, "p_Tess", "HeadMaster1", 1000);
 			Assert.Equal("FinishedDisplay", Game.Shown());
 			zed.Expect("YOUR TEAM LOST");

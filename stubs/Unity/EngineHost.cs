@@ -48,9 +48,11 @@ namespace UnityEngine
 		}
 
 		/// <summary>One frame: Start, triggers, Update, coroutines, the built-in components, then the
-		/// objects whose destruction is due.</summary>
+		/// objects whose destruction is due. What was destroyed between frames, as by a click, is gone
+		/// before the frame.</summary>
 		public static void Frame(float deltaTime)
 		{
+			DestroyDue();
 			Time.deltaTime = deltaTime;
 			Time.time += deltaTime;
 			Time.frameCount++;
@@ -68,6 +70,11 @@ namespace UnityEngine
 				if (!component.destroyed && (!(component is Behaviour) || ((Behaviour)component).enabled) && component.gameObject.activeInHierarchy)
 					component.EngineUpdate(deltaTime);
 			Input.keysDown.Clear();
+			DestroyDue();
+		}
+
+		private static void DestroyDue()
+		{
 			foreach (KeyValuePair<Object, float> due in doomed.Where(d => d.Value <= Time.time).ToArray())
 			{
 				doomed.Remove(due);

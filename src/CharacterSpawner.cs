@@ -29,10 +29,14 @@ public class CharacterSpawner : MonoBehaviour
 		}
 	}
 
+	/// <summary>Deactivated at once, so that nothing finds them in the frame that removes them.</summary>
 	public void DeleteAllCharacters()
 	{
 		foreach (UserDataStorage character in FindObjectsOfType<UserDataStorage>())
+		{
+			character.gameObject.SetActive(false);
 			Destroy(character.gameObject);
+		}
 	}
 
 	/// <summary>

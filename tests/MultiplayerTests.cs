@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -59,6 +60,15 @@ public class MultiplayerTests
 				lock (output) found = Regex.Matches(output.ToString(), pattern).LastOrDefault();
 				return found != null && (accept == null || accept(found));
 			});
+		}
+
+		/// <summary>Until the other copy shows the pattern, this copy standing still.</summary>
+		public void Await(string pattern)
+		{
+			lock (output) output.Clear();
+			Say("wait 0.5");
+			Say("look");
+			Assert.True(SpinWait.SpinUntil(() => { lock (output) return Regex.IsMatch(output.ToString(), pattern); }, 15000));
 		}
 
 		public void Dispose() { process.Kill(); }
@@ -159,14 +169,19 @@ public class MultiplayerTests
 			zed.Say("click ScriptInterface RealTime_StartCustomGame");
 			zed.Until(() => Game.Shown() == "InvitesDisplay");
 			Hub.RealTime_AcceptInvitation(true);
-			zed.Until(() => GameObject.Find("p_Zed") != null);
+			zed.Until(() => GameObject.Find("p_Zed_Minion1") != null);
 			zed.Expect("p_Tess Team0");
 
 			// Taken from the inbox, the invitation is used up: a later accept leaves the match alone.
+			// The room and Zed's minions arrive in one frame, on a field still holding their old clones.
+			Hub.RealTime_QuitCurrentGame();
 			zed.Say("click ScriptInterface RealTime_StartCustomGame");
 			zed.Until(() => Game.Shown() == "InvitesDisplay");
+			Assert.NotNull(GameObject.Find("p_Zed_Minion1"));
 			Hub.RealTime_ShowInvitations();
-			zed.Until(() => CustomRealTimeMP.Access.isRoomConnected);
+			zed.Await("display GameDisplay");
+			Game.Run(0.1f);
+			zed.Until(() => CustomRealTimeMP.Access.isRoomConnected && GameObject.Find("p_Zed_Minion0") != null && GameObject.Find("p_Zed_Minion1") != null);
 			Hub.RealTime_AcceptInvitation(true);
 			Game.Run(0.5f);
 			Assert.True(CustomRealTimeMP.Access.isRoomConnected);

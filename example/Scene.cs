@@ -146,6 +146,7 @@ public static class Scene
 			AICharacter ai = minion.gameObject.AddComponent<AICharacter>();
 			ai.maxIdleDistance = 4;
 			ai.pathFollow = name == "Minion0";
+			ai.repeatPath = false;
 			ai.pathPrefab = lane;
 			ai.fastPathTravel = true;
 			Node("Line", Node("Detection", minion).transform);

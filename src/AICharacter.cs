@@ -29,7 +29,7 @@ public class AICharacter : MonoBehaviour {
 	private AnimatorStateInfo animState;
 	private NavMeshAgent navAgent;
 	private Transform treatDetection;
-	private Vector3 initialPos;
+	[SerializeField] private Vector3 initialPos;
 	[HideInInspector] public float characterSpeed;
 	private Vector3 previousPosition;
 	private int currentpath;
@@ -50,7 +50,11 @@ public class AICharacter : MonoBehaviour {
 		userDataStorage.isKilled = false;
 		navAgent.enabled = true;
 		targetTreat = null;
-		initialPos = transform.position;
+		// A respawned copy keeps the spawn point copied from the one killed, so its wander area
+		// stays where it was.
+		if(initialPos == Vector3.zero){
+			initialPos = transform.position;
+		}
 		targetPosition = transform.position;
 		
 		// Places the debug-line end maxTreatDistance ahead. Since it is a child of Detection, it
@@ -80,6 +84,7 @@ public class AICharacter : MonoBehaviour {
 				if(targetTreat == null){
 					if(readyToAttack){
 						readyToAttack = false;
+						navAgent.Resume();
 					}
 					MovementMechanism();
 				}else{
@@ -117,7 +122,10 @@ public class AICharacter : MonoBehaviour {
 
 	void PathFollowMovement(){
 		// currentpath is incremented before use, so the first waypoint taken is child 1. After the
-		// last child, no new destination is set.
+		// last child, repeatPath starts over from child 1; without it no new destination is set.
+		if(repeatPath && currentpath >= pathPrefab.childCount - 1){
+			currentpath = 0;
+		}
 		if(currentpath < pathPrefab.childCount - 1){
 			currentpath++;
 			RaycastHit rayPathHit;

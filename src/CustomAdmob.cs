@@ -122,7 +122,7 @@ public class CustomAdmob
     }
     
     /// <summary>
-    /// Each call builds and loads a new BannerView, and bannerView then points at the newest one.
+    /// Each call destroys the previous BannerView, then builds and loads a new one.
     /// </summary>
     public void Admob_ShowBannerView()
     {
@@ -130,7 +130,7 @@ public class CustomAdmob
     }
     
     /// <summary>
-    /// Destroys only the banner bannerView currently holds. It is null until Initialize or
+    /// Destroys the banner bannerView holds, the only one alive. It is null until Initialize or
     /// Admob_ShowBannerView has run.
     /// </summary>
     public void Admob_DestroyBannerView()
@@ -161,6 +161,10 @@ public class CustomAdmob
     private void RequestBanner()
     {
         string adUnitId = this.scriptInterface.bannerViewId;
+        if (bannerView != null)
+        {
+            bannerView.Destroy();
+        }
         // Handlers are attached before LoadAd so the load outcome reaches them.
         bannerView = new BannerView(adUnitId, AdSize.SmartBanner, AdPosition.Top);
         bannerView.OnAdLoaded += this.HandleAdLoaded;

@@ -101,13 +101,13 @@ public class UserActions : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Damage is the random base times the slot index, so Attack at slot 0 always sends 0 damage.
+	/// Damage is the random base times the slot index, Attack at slot 0 taking the base once.
 	/// Random.Range on ints excludes its maximum: 23 to 48 times 2 gives 46 to 96.
 	/// </summary>
 	public string GetDamage ()
 	{
 		int currentDamage = UnityEngine.Random.Range (CustomRefereces.Access.userInterface.userCharacter.userDataStorage.minDamage, 
-								CustomRefereces.Access.userInterface.userCharacter.userDataStorage.maxDamage) * currentIndex;
+								CustomRefereces.Access.userInterface.userCharacter.userDataStorage.maxDamage) * Math.Max(1, currentIndex);
 		
 		return Convert.ToString(currentDamage);
 	}

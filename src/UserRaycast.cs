@@ -33,6 +33,9 @@ public class UserRaycast : MonoBehaviour
 		{
 			if (!currentStorage.teamName.Contains(hittedStorage.teamName))
 			{
+				// Halts again each frame, so one enemy leaving doesn't free the character while
+				// another is still in range.
+				userCharacter.navAgent.Stop();
 				Quaternion newRotation = Quaternion.LookRotation(hittedStorage.transform.position - currentStorage.transform.position);
 				currentStorage.transform.rotation = Quaternion.Slerp(currentStorage.transform.rotation, newRotation, 24.0f * Time.deltaTime);
 			}

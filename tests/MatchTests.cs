@@ -81,6 +81,23 @@ public class MatchTests
 		EngineHost.SetAxis("Vertical", 0);
 		float distance = Vector3.Distance(hero.transform.position, Game.Character("HeadMaster1").transform.position);
 		Assert.InRange(distance, 2, 3.3f);
+
+		// Walking into two enemies, then one leaves: the hero stays halted until the other leaves too.
+		hero = Game.Offline();
+		foreach (AICharacter minion in Game.All<AICharacter>()) Object.Destroy(minion.gameObject);
+		Transform[] enemies = { CustomRefereces.Access.characterSpawner.SpawnMinion("A", "Team1").transform, CustomRefereces.Access.characterSpawner.SpawnMinion("B", "Team1").transform };
+		enemies[0].position = new Vector3(-0.6f, 0, -8);
+		enemies[1].position = new Vector3(0.6f, 0, -8);
+		EngineHost.SetAxis("Vertical", 1);
+		Game.Run(1);
+		float halted = hero.transform.position.z;
+		enemies[0].position = new Vector3(9, 0, 0);
+		Game.Run(1);
+		Assert.InRange(hero.transform.position.z, halted, halted + 0.3f);
+		enemies[1].position = new Vector3(-9, 0, 0);
+		Game.Run(1);
+		EngineHost.SetAxis("Vertical", 0);
+		Assert.True(hero.transform.position.z > halted + 1, "walks on");
 	}
 
 	[Fact]
@@ -91,6 +108,7 @@ public class MatchTests
 		EngineHost.PressKey(KeyCode.Keypad5);
 		Game.Run(0.1f);
 		Assert.Equal("Attack", hero.animComp.currentState);
+		Assert.InRange(hero.userDataStorage.curDamage, hero.userDataStorage.minDamage, hero.userDataStorage.maxDamage - 1);
 		Assert.False(attack.interactable);
 		Assert.InRange(Game.Find("Attack").GetComponentInChildren<Image>().fillAmount, 0.5f, 1);
 
@@ -134,6 +152,11 @@ public class MatchTests
 		Assert.Equal("Player", guard.targetTreat.name);
 		Assert.True(Vector3.Distance(guard.transform.position, Game.Hero.transform.position) < 2, "chased");
 		Assert.True(Game.Hero.userDataStorage.currentHealth < 1000, "attacked");
+
+		// Its target killed, the guard walks back to its post.
+		Game.Hero.userDataStorage.ReceiveDamage(false, "Guard", "Player", 1200);
+		Game.Run(3);
+		Assert.True(Vector3.Distance(guard.transform.position, new Vector3(0, 0, -6)) < 1, "back at its post");
 	}
 
 	[Fact]
@@ -164,6 +187,33 @@ public class MatchTests
 	}
 
 	[Fact]
+	public void APatrolStartsOverAtItsEnd()
+	{
+		Game.Offline();
+		foreach (AICharacter other in Game.All<AICharacter>()) Object.Destroy(other.gameObject);
+		AICharacter walker = CustomRefereces.Access.characterSpawner.SpawnMinion("Walker", "Team0");
+		walker.Initialized();
+		walker.aggressive = false;
+		walker.repeatPath = true;
+		walker.pathPrefab = new GameObject("Patrol").transform;
+		foreach (float z in new[] { -12f, -8, -2 })
+		{
+			Transform waypoint = new GameObject("Waypoint").transform;
+			waypoint.parent = walker.pathPrefab;
+			waypoint.position = new Vector3(5, 5, z);
+		}
+		bool reachedEnd = false, cameBack = false;
+		for (int frame = 0; frame < 300 && !cameBack; frame++)
+		{
+			Game.Run(1f / 30);
+			reachedEnd |= walker.transform.position.z > -4;
+			cameBack |= reachedEnd && walker.transform.position.z < -6;
+		}
+		Object.Destroy(walker.pathPrefab.gameObject);
+		Assert.True(cameBack, "walked the patrol again");
+	}
+
+	[Fact]
 	public void AKilledMinionRespawnsUnderItsName()
 	{
 		Game.Offline();
@@ -186,6 +236,18 @@ public class MatchTests
 		Assert.Single(Game.All<UserDataStorage>(), c => c.name == "Enemy_Minion0" && !c.isKilled);
 		Game.Run(4);
 		Assert.True(minion == null, "the body is gone");
+
+		// However often it dies, a guard comes back within its wander (4) of the point it was first
+		// spawned at, itself within 3 of its team's spawn.
+		Vector3 home = CustomRefereces.Access.characterSpawner.teamSpawns[1].position;
+		for (int i = 0; i < 40; i++)
+		{
+			respawned.ReceiveDamage(true, "Player", respawned.name, 500);
+			Game.Run(0.1f);
+			respawned = Game.Character("Enemy_Minion0");
+			Assert.InRange(respawned.transform.position.x - home.x, -7, 7);
+			Assert.InRange(respawned.transform.position.z - home.z, -7, 7);
+		}
 	}
 
 	[Fact]

@@ -64,7 +64,7 @@ public class AICharacter : MonoBehaviour {
 
         // Example: smoothPerSec 10 gives 0.1 s, and SmoothMovement's timer resets every 0.2 s. A
         // value of 0 gives infinity, so the timer never resets.
-        targetTime = 1.0f / System.Convert.ToSingle(CustomRefereces.Access.userInterface.smoothPerSec);
+        targetTime = 1.0f / CustomRefereces.Access.userInterface.smoothPerSec;
 	}
 
     public void Initialized(){

@@ -61,7 +61,7 @@ public class CharacterStatus : MonoBehaviour
 		if (damage > 0)
 		{
             Instantiate(userDataStorage.damageEffectPrefab, effectsHolder.position, Quaternion.identity);
-            Transform clone = Instantiate(userDataStorage.damageTextPrefab, transform.position, Quaternion.identity) as Transform;
+            Transform clone = Instantiate(userDataStorage.damageTextPrefab, transform.position, Quaternion.identity);
             foreach (Text damageText in clone.GetComponentsInChildren<Text>())
             {
                 damageText.text = "- " + damage;

@@ -75,7 +75,7 @@ public class ScriptInterface : MonoBehaviour
     {
         if(debugDisplayEnabled){
             string updateMessage = "> " + newMessage + "\n" + debugDisplay.text;
-            string[] lengthCheck = updateMessage.Split(char.Parse(">"));
+            string[] lengthCheck = updateMessage.Split('>');
             if(lengthCheck.Length < 70){
                 debugDisplay.text = updateMessage;
             }else{

@@ -200,7 +200,7 @@ public class UserDataStorage : MonoBehaviour
 		{
 			// Spawns the controlled character on the desired spawn point.
 			Vector3 spawnPoint = CustomRefereces.Access.characterSpawner.teamSpawns[Convert.ToInt32(revived[1])].position;
-            Transform clone = Instantiate(userCharacter.transform, spawnPoint, Quaternion.identity) as Transform;
+            Transform clone = Instantiate(userCharacter.transform, spawnPoint, Quaternion.identity);
             clone.name = userCharacter.name; clone.GetComponent<CapsuleCollider>().enabled = true;
 
 			// Set up the basic stats / mechanism on respawn & deletes old character.

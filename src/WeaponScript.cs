@@ -27,7 +27,7 @@ public class WeaponScript : MonoBehaviour {
 		// Ignored while any child exists. The new weapon starts with its hit collider off until an
 		// attack arms it.
 		if(transform.childCount == 0){
-			currentWeapon = Instantiate(weaponList[index], transform.position, transform.rotation) as Transform;
+			currentWeapon = Instantiate(weaponList[index], transform.position, transform.rotation);
 			currentWeapon.parent = transform;
 			currentWeapon.name = "CurrentWeapon";
 			currentWeapon.GetComponentInChildren<CapsuleCollider>().enabled = false;

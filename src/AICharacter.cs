@@ -174,7 +174,6 @@ public class AICharacter : MonoBehaviour {
 			if(rayDetectHit.transform.GetComponent<UserDataStorage>()!=null && !rayDetectHit.transform.GetComponent<UserDataStorage>().teamName.Contains(userDataStorage.teamName)){
 				animComponent.SetBool("Resting", false);
 				Debug.DrawLine(treatDetection.position, rayDetectHit.point, Color.red, 1);
-				AICharacter currentAI = transform.GetComponent<AICharacter>();
 				// A HeadMaster hit always takes the target. The checks below only fill an empty
 				// target.
 				if(rayDetectHit.collider.tag.Contains("HeadMaster")){
@@ -184,8 +183,7 @@ public class AICharacter : MonoBehaviour {
 				}
 
 				if(rayDetectHit.transform.GetComponent<UserCharacter>()!=null){
-					UserCharacter userAI = rayDetectHit.transform.GetComponent<UserCharacter>();
-					if(userAI!=null && targetTreat == null){
+					if(targetTreat == null){
 						targetTreat = rayDetectHit.transform;
 						navAgent.SetDestination(targetTreat.position);
 						navAgent.speed = 3;
@@ -193,8 +191,7 @@ public class AICharacter : MonoBehaviour {
 				}
 
 				if(rayDetectHit.transform.GetComponent<AICharacter>()!=null){
-					AICharacter enemyAI = rayDetectHit.transform.GetComponent<AICharacter>();
-					if(enemyAI!=null && targetTreat == null){
+					if(targetTreat == null){
 						targetTreat = rayDetectHit.transform;
 						navAgent.SetDestination(targetTreat.position);
 						navAgent.speed = 3;

@@ -197,8 +197,7 @@ public class CustomAdmob
     /// </summary>
     private AdRequest createAdRequest()
     {
-        AdRequest adRequest;
-        adRequest = new AdRequest.Builder()
+        return new AdRequest.Builder()
             .AddKeyword(scriptInterface.targetKeyword[0])
             .AddKeyword(scriptInterface.targetKeyword[1])
             .AddKeyword(scriptInterface.targetKeyword[2])
@@ -209,7 +208,6 @@ public class CustomAdmob
             .AddKeyword(scriptInterface.targetKeyword[7])
             .AddKeyword("Demo Studio")
             .Build();
-        return adRequest;
     }
     
     /// <summary>

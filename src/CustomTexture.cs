@@ -42,8 +42,7 @@ public class CustomTexture
     /// </summary>
     public byte[] ConvertToBytes(Texture2D texture)//Simple texture2d to byte converter.
     {
-        byte[] textureBytes = texture.EncodeToJPG();
-        return textureBytes;
+        return texture.EncodeToJPG();
     }
 }
 #endregion

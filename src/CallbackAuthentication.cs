@@ -61,16 +61,15 @@ public class CallbackAuthentication
         if (isAuthenticated)
         {
             GameObject.Find("SignIn").GetComponentInChildren<Text>().text = "SIGN OUT";
-            string photoName = PlayGamesPlatform.Instance.GetUserDisplayName();
+            string displayName = PlayGamesPlatform.Instance.GetUserDisplayName();
             // Download returns only after the image request finishes, so this call waits for the
             // whole transfer.
             Texture2D photoImage = CustomTexture.Access.Download(PlayGamesPlatform.Instance.GetUserImageUrl());
 
-            RefreshUserInfo[] UserInfo = CustomRefereces.Access.refreshUserInfos;
             // Every registered RefreshUserInfo gets the same name and texture.
-            foreach (RefreshUserInfo userInfo in UserInfo)
+            foreach (RefreshUserInfo userInfo in CustomRefereces.Access.refreshUserInfos)
             {
-                userInfo.userName.text = photoName;
+                userInfo.userName.text = displayName;
                 userInfo.userPhoto.texture = photoImage;
             }
         }

@@ -80,8 +80,8 @@ public class CustomUnityAds{
 
     public void UnityAds_ShowRewardAds(){
         if (Advertisement.IsReady(scriptInterface.rewardedVideoId)){
-            ShowOptions skippedOptions = new ShowOptions { resultCallback = HandleRewardAdsResult };
-            Advertisement.Show(scriptInterface.rewardedVideoId, skippedOptions);
+            ShowOptions rewardOptions = new ShowOptions { resultCallback = HandleRewardAdsResult };
+            Advertisement.Show(scriptInterface.rewardedVideoId, rewardOptions);
             UpdateDebugMessage("Advertisement for reward video is ready!");
         }
     }

@@ -123,7 +123,7 @@ public class UserInterface : MonoBehaviour
                 // Seven entries in a fixed order: the idle flag, direction x, y, z, then position
                 // x, y, z. Receivers must read them in this order. Floats are formatted using the
                 // current culture.
-                string[] data1 = 
+                string[] movementData = 
                 {
                     Convert.ToString(onIdle),
                     Convert.ToString(direction.x),
@@ -134,7 +134,7 @@ public class UserInterface : MonoBehaviour
                     Convert.ToString(positions.z)
                 };
                 
-                CustomRefereces.Access.scriptInterface.RealTime_SendMovementUpdates(data1);
+                CustomRefereces.Access.scriptInterface.RealTime_SendMovementUpdates(movementData);
             }
         }
         else
